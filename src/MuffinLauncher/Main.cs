@@ -53,8 +53,9 @@ namespace MuffinLauncher
             {
                 DemoSettings s = demo.GetDemoSettings();
 
-                Width = (int)s.Resolution.X;
-                Height = (int)s.Resolution.Y;
+                // Both at once: under X11, a Height set right after Width still sees the old
+                // Width and puts it back.
+                ClientSize = new Size((int)s.Resolution.X, (int)s.Resolution.Y);
                 
                 if (s.Fullscreen)
                 {
@@ -85,9 +86,10 @@ namespace MuffinLauncher
                 return;
 
             MuffinSpace.EngineState state = demo.OnUpdateFrame();
-            // Both completion states close the window; the restart state is treated the same as a
-            // normal end.
-            if (state == MuffinSpace.EngineState.DemoCompleted || 
+            // Both completion states and the exit state close the window; the restart state is
+            // treated the same as a normal end.
+            if (state == MuffinSpace.EngineState.ENGINE_EXIT ||
+                state == MuffinSpace.EngineState.DemoCompleted || 
                 state == MuffinSpace.EngineState.DemoCompletedRestart)
             {
                 Exit();

@@ -1,0 +1,19 @@
+#version 330 core
+layout(location = 0) in vec3 aPosition;
+layout(location = 1) in vec3 aNormal;
+layout(location = 2) in vec2 aTexCoord;
+uniform mat4 uWorldMatrix;
+uniform mat4 uViewMatrix;
+uniform mat4 uProjectionMatrix;
+out vec3 vNormal;
+out vec2 vTexCoord;
+out float vDistance;
+
+void main()
+{
+    vec4 viewPosition = uViewMatrix * uWorldMatrix * vec4(aPosition, 1.0);
+    gl_Position = uProjectionMatrix * viewPosition;
+    vNormal = mat3(uWorldMatrix) * aNormal;
+    vTexCoord = aTexCoord;
+    vDistance = length(viewPosition.xyz);
+}

@@ -1,0 +1,8 @@
+namespace MuffinSpace
+{
+    public class Audio
+    {
+        public int buffer;
+        public int source;
+    }
+}
