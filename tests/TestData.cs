@@ -14,8 +14,8 @@ using Xunit;
 
 namespace DesertDemo.Tests
 {
-    // Each test runs in a new folder with a copy of data/, changed by "name = value" (a tunable;
-    // no value drops it) and "file:text".
+    // Each test runs in a new folder with a copy of data/, changed by "name = value" (a tunable)
+    // and "file:text".
     static class TestData
     {
         public static StringWriter Log;
@@ -63,11 +63,11 @@ namespace DesertDemo.Tests
                         image.SetPixel(x, y, pixel(x, y));
                     }
                 }
-                image.Save("data/" + file);
+                image.Save("data/" + file, System.Drawing.Imaging.ImageFormat.Png);
             }
         }
 
-        // Runs the launcher's window until it closes; returns how long it ran.
+        // Runs the launcher's window; returns the seconds it ran.
         public static double RunWindow(Action<MuffinLauncher.MainWindow> closing = null)
         {
             var watch = Stopwatch.StartNew();
@@ -79,19 +79,21 @@ namespace DesertDemo.Tests
             return watch.Elapsed.TotalSeconds;
         }
 
-        // A hidden window of the demo's resolution whose GL context the demo loads into.
-        public static GameWindow Window()
+        // The demo in a hidden window of its size, after a frame when it loads.
+        public static void WithDemo(Action<Demo> check, bool loads = true)
         {
-            return new GameWindow(960, 540, GraphicsMode.Default, "test", GameWindowFlags.Default, DisplayDevice.Default, 3, 3, GraphicsContextFlags.ForwardCompatible);
-        }
-
-        public static Demo LoadDemo()
-        {
-            var demo = new Demo();
-            Assert.True(demo.OnLoad(), Log.ToString());
-            demo.OnUpdateFrame();
-            demo.OnRenderFrame();
-            return demo;
+            using (new GameWindow(960, 540, GraphicsMode.Default, "test", GameWindowFlags.Default, DisplayDevice.Default, 3, 3, GraphicsContextFlags.ForwardCompatible))
+            {
+                var demo = new Demo();
+                Assert.True(demo.OnLoad() == loads, Log.ToString());
+                if (loads)
+                {
+                    demo.OnUpdateFrame();
+                    demo.OnRenderFrame();
+                }
+                check(demo);
+                demo.OnCleanupAndExit();
+            }
         }
 
         public static T Field<T>(object owner, string name)
@@ -99,19 +101,15 @@ namespace DesertDemo.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        // Whether anything was drawn where the demo camera sees the point (x, y in pixels when
-        // screen is set).
-        public static bool Drawn(Vector3 point, bool screen = false)
+        // Whether anything was drawn around where the demo camera sees the point, or around the
+        // point on the gui's screen (x from -aspect to aspect, y from -1 to 1).
+        public static bool Drawn(Vector3 point, bool gui = false)
         {
-            if (!screen)
-            {
-                CameraComponent camera = Renderer.GetSingleton().GetDemoCamera();
-                Vector4 clip = new Vector4(point, 1.0f) * camera.ViewMatrix * camera.ProjectionMatrix;
-                point = new Vector3((clip.X / clip.W + 1.0f) * 480.0f, (clip.Y / clip.W + 1.0f) * 270.0f, 0.0f);
-            }
-            var pixel = new byte[4];
-            GL.ReadPixels((int)point.X, (int)point.Y, 1, 1, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, PixelType.UnsignedByte, pixel);
-            return pixel[0] + pixel[1] + pixel[2] > 0;
+            CameraComponent camera = Renderer.GetSingleton().GetDemoCamera();
+            Vector4 clip = gui ? new Vector4(point.X * 540 / 960, point.Y, 0, 1) : new Vector4(point, 1) * camera.ViewMatrix * camera.ProjectionMatrix;
+            var pixels = new byte[36];
+            GL.ReadPixels((int)((clip.X / clip.W + 1) * 480) - 1, (int)((clip.Y / clip.W + 1) * 270) - 1, 3, 3, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
+            return pixels.Where((value, i) => i % 4 != 3).Any(value => value > 0);
         }
     }
 }

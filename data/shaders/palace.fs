@@ -2,11 +2,8 @@
 in vec3 vNormal;
 in vec2 vTexCoord;
 uniform sampler2D uDiffuseTexture;
-uniform vec3 uLightDirection;
-uniform vec3 uLightColor;
-uniform float uLightAmbient;
-uniform float uLightIntensity;
-uniform float ucTexAlpha;
+uniform vec3 uLightDirection, uLightColor;
+uniform float uLightAmbient, uLightIntensity, ucTexAlpha;
 out vec4 fragColor;
 
 // The palace appears from the ground up: its texcoord's x is its height, 0 at the bottom.

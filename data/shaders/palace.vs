@@ -2,9 +2,7 @@
 layout(location = 0) in vec3 aPosition;
 layout(location = 1) in vec3 aNormal;
 layout(location = 2) in vec2 aTexCoord;
-uniform mat4 uWorldMatrix;
-uniform mat4 uViewMatrix;
-uniform mat4 uProjectionMatrix;
+uniform mat4 uWorldMatrix, uViewMatrix, uProjectionMatrix;
 out vec3 vNormal;
 out vec2 vTexCoord;
 out float vDistance;

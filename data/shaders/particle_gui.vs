@@ -2,20 +2,14 @@
 layout(location = 0) in vec3 aPosition;
 layout(location = 2) in vec2 aTexCoord;
 layout(location = 3) in vec3 aColor;
-uniform mat4 uWorldMatrix;
-uniform mat4 uProjectionMatrix;
+uniform mat4 uWorldMatrix, uProjectionMatrix;
 uniform float ucTime;
 uniform vec3 ucDirection;
-uniform float ucRandomness;
-uniform float ucSpawnWindow;
-uniform float ucLifeTime;
-uniform float ucAcceleration;
-uniform float ucSpawnOnce;
+uniform float ucRandomness, ucSpawnWindow, ucLifeTime, ucAcceleration, ucSpawnOnce;
 uniform vec3 ucEndPosition;
 out vec3 vColor;
 
-// Each point starts at r * ucSpawnWindow, r being its random number in the texcoord's x, and
-// flies from its pixel by the direction and towards the end position.
+// r, the point's random number, is its texcoord's x.
 void main()
 {
     float r = aTexCoord.x;
@@ -30,7 +24,7 @@ void main()
     gl_Position = uProjectionMatrix * uWorldMatrix * vec4(position, 1.0);
     if (hidden)
     {
-        // Outside the clip volume: hidden before its start and, spawned once, after its life.
+        // Outside the clip volume.
         gl_Position = vec4(0.0, 0.0, 2.0, 1.0);
     }
     gl_PointSize = 2.0;

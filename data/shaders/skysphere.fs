@@ -1,8 +1,7 @@
 #version 330 core
 in vec2 vTexCoord;
 uniform sampler2D uDiffuseTexture;
-uniform float ucTexYMax;
-uniform float ucTexture;
+uniform float ucTexYMax, ucTexture;
 out vec4 fragColor;
 
 // ucTexture picks the texture's column (the sky's colour); the stars show through as it grows.

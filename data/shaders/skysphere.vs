@@ -1,9 +1,7 @@
 #version 330 core
 layout(location = 0) in vec3 aPosition;
 layout(location = 2) in vec2 aTexCoord;
-uniform mat4 uWorldMatrix;
-uniform mat4 uViewMatrix;
-uniform mat4 uProjectionMatrix;
+uniform mat4 uWorldMatrix, uViewMatrix, uProjectionMatrix;
 out vec2 vTexCoord;
 
 // The sky stays around the camera: the view's translation is left out.

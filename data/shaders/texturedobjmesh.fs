@@ -3,15 +3,10 @@ in vec3 vNormal;
 in vec2 vTexCoord;
 in float vDistance;
 uniform sampler2D uDiffuseTexture;
-uniform vec3 uLightDirection;
-uniform vec3 uLightColor;
-uniform float uLightAmbient;
-uniform float uLightIntensity;
-uniform float ucCameraFar;
-uniform float ucSkyColor;
+uniform vec3 uLightDirection, uLightColor;
+uniform float uLightAmbient, uLightIntensity, ucCameraFar, ucSkyColor;
 out vec4 fragColor;
 
-// Lit by the sun and fogged towards the sky's colour near the camera's far distance.
 void main()
 {
     float light = uLightAmbient + uLightIntensity * max(dot(normalize(vNormal), normalize(uLightDirection)), 0.0);

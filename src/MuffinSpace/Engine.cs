@@ -46,7 +46,6 @@ namespace MuffinSpace
 
         public void OnLoad()
         {
-            Logger.LogPhase("Loading engine");
             GL.Enable(EnableCap.DepthTest);
             GL.Enable(EnableCap.Blend);
             GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);

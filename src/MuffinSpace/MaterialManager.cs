@@ -19,8 +19,7 @@ namespace MuffinSpace
             return singleton;
         }
 
-        // Reads "newmtl NAME" and "map_Kd FILE" lines. The textures belong to the GL context
-        // that is current now, so what an earlier load made is dropped.
+        // "newmtl NAME" and "map_Kd FILE" lines. Drops what a load in another GL context made.
         public void LoadMaterials(string file)
         {
             materials.Clear();

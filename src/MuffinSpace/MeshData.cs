@@ -40,7 +40,6 @@ namespace MuffinSpace
                 GL.BindBuffer(BufferTarget.ElementArrayBuffer, GL.GenBuffer());
                 GL.BufferData(BufferTarget.ElementArrayBuffer, indices.Count * sizeof(int), indices.ToArray(), BufferUsageHint.StaticDraw);
             }
-            GL.BindVertexArray(0);
         }
 
         private static void Upload(int location, int size, IEnumerable<float> values)
@@ -63,7 +62,6 @@ namespace MuffinSpace
             {
                 GL.DrawArrays(drawType, 0, positions.Count);
             }
-            GL.BindVertexArray(0);
         }
     }
 }

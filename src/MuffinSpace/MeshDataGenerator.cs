@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
 
@@ -25,16 +26,17 @@ namespace MuffinSpace
                 {
                     continue;
                 }
+                float[] numbers = parts[0].StartsWith("v") ? parts.Skip(1).Select(TunableManager.ParseFloat).ToArray() : null;
                 switch (parts[0])
                 {
                     case "v":
-                        vertices.Add(ParseVector3(parts));
+                        vertices.Add(new Vector3(numbers[0], numbers[1], numbers[2]));
                         break;
                     case "vt":
-                        texCoords.Add(ParseVector3(parts).Xy);
+                        texCoords.Add(new Vector2(numbers[0], numbers[1]));
                         break;
                     case "vn":
-                        normals.Add(ParseVector3(parts));
+                        normals.Add(new Vector3(numbers[0], numbers[1], numbers[2]));
                         break;
                     case "f":
                         for (int i = 2; i + 1 < parts.Length; i++)
@@ -72,16 +74,6 @@ namespace MuffinSpace
                 mesh.GenerateBufferHandles();
             }
             return mesh;
-        }
-
-        private static Vector3 ParseVector3(string[] parts)
-        {
-            float[] numbers = new float[3];
-            for (int i = 1; i < parts.Length && i <= 3; i++)
-            {
-                numbers[i - 1] = TunableManager.ParseFloat(parts[i]);
-            }
-            return new Vector3(numbers[0], numbers[1], numbers[2]);
         }
 
         public static MeshData CreateCubeMesh(Vector3 size)
@@ -123,7 +115,6 @@ namespace MuffinSpace
             return mesh;
         }
 
-        // Two triangles around center, spanning unit vectors right and up, facing right x up.
         private static void AddQuad(MeshData mesh, Vector3 center, Vector3 right, Vector3 up, Vector3 size)
         {
             Vector2[] corners = { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 0), new Vector2(1, 1), new Vector2(0, 1) };
@@ -166,8 +157,7 @@ namespace MuffinSpace
             return mesh;
         }
 
-        // A point for each pixel of alphaImage that is not black, placed in a 1 x 1 square
-        // centred on the origin and coloured from image.
+        // A point for each pixel of alphaImage that is not black, in a 1 x 1 square.
         public static MeshData CreatePointMeshFromFile(string image, string alphaImage)
         {
             var mesh = new MeshData() { drawType = PrimitiveType.Points };

@@ -5,8 +5,7 @@ using OpenTK.Graphics.OpenGL;
 
 namespace MuffinSpace
 {
-    // The particle shader moves each point by these values and the random number in its
-    // texcoord's x.
+    // The particle shader moves the points; each one's random number is its texcoord's x.
     public class ParticleEmitter
     {
         private static Random random = new Random();

@@ -57,16 +57,14 @@ namespace MuffinSpace
             cameraFrames = frames;
         }
 
-        // Puts the demo camera between the frames around the sync system's camera frame value.
         public void SyncCameraFrame(Func<Vector3, float> heightAt, float elevation)
         {
             float frame = Math.Max(0.0f, syncSystem.GetCameraFrame());
             int index = Math.Min((int)frame, cameraFrames.Count - 1);
             PosAndDir from = cameraFrames[index];
             PosAndDir to = cameraFrames[Math.Min(index + 1, cameraFrames.Count - 1)];
-            float progress = Math.Min(frame - index, 1.0f);
-            demoCamera.Position = Vector3.Lerp(from.position, to.position, progress);
-            demoCamera.Direction = Vector3.Lerp(from.direction, to.direction, progress);
+            demoCamera.Position = Vector3.Lerp(from.position, to.position, frame - index);
+            demoCamera.Direction = Vector3.Lerp(from.direction, to.direction, frame - index);
             demoCamera.Position.Y = heightAt(demoCamera.Position) + elevation;
             demoCamera.CreateMatrices();
         }
@@ -86,8 +84,7 @@ namespace MuffinSpace
             defaultFloats[name] = value;
         }
 
-        // Draws the level of detail that the distance from the camera picks: the finest up close,
-        // a coarser one for each further part of the camera's far distance.
+        // The finest level of detail up close, a coarser one for each further part of Far.
         public void RenderObject(DrawableMesh mesh)
         {
             float distance = (mesh.Transform.Translation.Xyz - demoCamera.Position).Length;

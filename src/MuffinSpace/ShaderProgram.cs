@@ -13,12 +13,6 @@ namespace MuffinSpace
             GL.AttachShader(programHandle, Compile(ShaderType.VertexShader, vertexFile));
             GL.AttachShader(programHandle, Compile(ShaderType.FragmentShader, fragmentFile));
             GL.LinkProgram(programHandle);
-            int status;
-            GL.GetProgram(programHandle, GetProgramParameterName.LinkStatus, out status);
-            if (status == 0)
-            {
-                Logger.LogError(Logger.ErrorState.CRITICAL_PROGRAM_ERROR, "Shader program " + vertexFile + " did not link: " + GL.GetProgramInfoLog(programHandle));
-            }
         }
 
         private static int Compile(ShaderType type, string file)
