@@ -75,8 +75,8 @@ namespace DesertDemo.Tests
             Make("tracks/Fade.track:0 1\n", "tracks/Alpha.track:0 0.9\n");
             WithDemo(demo =>
             {
-                Assert.True(Drawn(new Vector3(0, 0.35f, 0), true));
-                Assert.False(Drawn(new Vector3(0, -0.1f, 0), true));
+                Assert.True(Drawn(new Vector3(-0.58f, 0.35f, 0), true));
+                Assert.False(Drawn(new Vector3(-0.78f, -0.1f, 0), true));
                 Assert.False(Drawn(new Vector3(-1.7f, -0.9f, 0), true));
             });
         }
@@ -87,7 +87,7 @@ namespace DesertDemo.Tests
         public void GroupParticlesFlyToTheirEndWhilePageOneIsUnderWay(float alpha, float wayToEnd, bool drawn)
         {
             Make("tracks/Fade.track:0 1\n", "tracks/Alpha.track:0 " + alpha + "\n", "desert.gui_alpha_start = -10", "desert.group_particle_dir = 0 0 0", "desert.group_particle_random = 0", "desert.group_particle_window = 0", "desert.group_particle_lifetime = 1", "desert.group_particle_endpos = 0.9 0.5 0");
-            Image("text_alpha.png", 64, 16, (x, y) => x == 32 && y == 8 ? Color.White : Color.Black);
+            Image("text_alpha.png", 64, 16, (x, y) => x == 32 && y == 0 ? Color.White : Color.Black);
             WithDemo(demo =>
             {
                 var particles = Field<DrawableMesh>(Field<DesertScene>(demo, "terrainScene"), "groupNameParticles");
