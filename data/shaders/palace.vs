@@ -5,13 +5,10 @@ layout(location = 2) in vec2 aTexCoord;
 uniform mat4 uWorldMatrix, uViewMatrix, uProjectionMatrix;
 out vec3 vNormal;
 out vec2 vTexCoord;
-out float vDistance;
 
 void main()
 {
-    vec4 viewPosition = uViewMatrix * uWorldMatrix * vec4(aPosition, 1.0);
-    gl_Position = uProjectionMatrix * viewPosition;
+    gl_Position = uProjectionMatrix * uViewMatrix * uWorldMatrix * vec4(aPosition, 1.0);
     vNormal = mat3(uWorldMatrix) * aNormal;
     vTexCoord = aTexCoord;
-    vDistance = length(viewPosition.xyz);
 }
