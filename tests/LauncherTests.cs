@@ -17,6 +17,7 @@ namespace DesertDemo.Tests
             Assert.Equal("320x200@30", size);
             Assert.InRange(seconds, 2.0, 30.0);
             Assert.Equal(Logger.ErrorState.ENGINE_RUNNING, Logger.ProgramErrorState);
+            Assert.True(Process.Start("mono", typeof(MuffinLauncher.MainWindow).Assembly.Location).WaitForExit(20000));
         }
 
         [Fact]
@@ -26,15 +27,6 @@ namespace DesertDemo.Tests
             Directory.Delete("data", true);
             RunWindow();
             Assert.Contains("Did not find data directory, cannot load Demo", Log.ToString());
-        }
-
-        [Fact]
-        public void AMissingTunableIsNamedAndTheWindowCloses()
-        {
-            Make("duct.road_width =");
-            RunWindow();
-            Assert.Contains("duct.road_width", Log.ToString());
-            Assert.Contains("Demo loading failed", Log.ToString());
         }
 
         [Fact]

@@ -28,6 +28,7 @@ namespace DesertDemo.Tests
             {
                 var duct = Field<DuctScene>(demo, "ductScene");
                 Vector3 gate = duct.GetGatePosition();
+                duct.SetGatePositionY(gate.Y);
                 Assert.Equal(Field<DesertScene>(demo, "terrainScene").GetTerrainHeight(new Vector3(0, 0, 230)), gate.Y);
                 Assert.Equal(gate + new Vector3(8, 6, 0), Field<DrawableMesh>(duct, "greets").Transform.Translation.Xyz);
                 DrawAlone(duct.Draw, new Vector3(0, 10, 100));
@@ -47,6 +48,7 @@ namespace DesertDemo.Tests
             {
                 var city = Field<CityScene>(demo, "cityScene");
                 Vector3 cube = city.GetCubePosition();
+                city.SetCubePositionY(cube.Y);
                 Assert.Equal(Field<DesertScene>(demo, "terrainScene").GetTerrainHeight(new Vector3(-25, 0, 320)) + 3, cube.Y);
                 Assert.Equal(cube + new Vector3(0, 0, -4), Field<DrawableMesh>(city, "despairText").Transform.Translation.Xyz);
                 DrawAlone(city.Draw, new Vector3(0, 5, 290));
@@ -59,6 +61,7 @@ namespace DesertDemo.Tests
 
         [Theory]
         [InlineData("shaders/palace.fs:broken", "shaders/palace.fs did not compile")]
+        [InlineData("duct.road_width =", "tunable duct.road_width")]
         [InlineData("city.cube_material = marble", "Missing material marble")]
         [InlineData("city.palace_model = tower.obj", "tower.obj")]
         [InlineData("materials.mtl:newmtl default\nmap_Kd sand.png\n", "sand.png")]

@@ -85,7 +85,7 @@ namespace DesertDemo
                                          MeshDataGenerator.CreateQuadMesh(true, true),
                                          tm.GetString("city.despair_particle_material"),
                                          ass.GetShaderProgram(tm.GetString("city.cube_shader")),
-                                         tm.GetVec3("city.despair_particle_position"));
+                                         GetCubePosition() + tm.GetVec3("city.despair_particle_position"));
             despairText.Transform.Scale = tm.GetVec3("city.despair_particle_scale");
             return true;
         }
@@ -123,9 +123,7 @@ namespace DesertDemo
         {
             Vector3 xzPos = GetCubePosition();
             cubeMesh.Transform.Translation = new Vector4(xzPos.X, ypos, xzPos.Z, 1.0f);
-            // The quad follows the cube in X and Y, but its own Z is added to the cube's Z on
-            // every call, so repeated calls move it further along Z.
-            despairText.Transform.Translation = new Vector4(xzPos.X, ypos, xzPos.Z + despairText.Transform.Translation.Z, 1.0f);
+            despairText.Transform.Translation = new Vector4(xzPos.X, ypos, despairText.Transform.Translation.Z, 1.0f);
         }
     }
 }

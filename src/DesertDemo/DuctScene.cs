@@ -28,7 +28,7 @@ namespace DesertDemo
             gate = ass.GetMesh("gate", "gate_broken.obj", "gate_broken", ass.GetShaderProgram("texturedobjmesh"), tm.GetVec3("duct.gate_position"));
             gate.Transform.Scale = tm.GetVec3("duct.gate_scale");
 
-            greets = ass.CreateMesh("greets", MeshDataGenerator.CreateQuadMesh(), tm.GetString("duct.greet_material"), ass.GetShaderProgram(tm.GetString("duct.greet_shader")), tm.GetVec3("duct.greet_position"));
+            greets = ass.CreateMesh("greets", MeshDataGenerator.CreateQuadMesh(), tm.GetString("duct.greet_material"), ass.GetShaderProgram(tm.GetString("duct.greet_shader")), GetGatePosition() + tm.GetVec3("duct.greet_position"));
             greets.Transform.Scale = tm.GetVec3("duct.greet_scale");
             greets.Transform.SetRotationDegrees(tm.GetFloat("duct.greet_rotation"));
 
@@ -69,7 +69,7 @@ namespace DesertDemo
             var pos = GetGatePosition();
             gate.Transform.Translation = new Vector4(pos.X, ypos, pos.Z, 1.0f);
 
-            greets.Transform.Translation = new Vector4(pos.X + greets.Transform.Translation.X, ypos + greets.Transform.Translation.Y, pos.Z + greets.Transform.Translation.Z, 1.0f);
+            greets.Transform.Translation.Y += ypos - pos.Y;
         }
 
         public void Draw(Renderer renderer)

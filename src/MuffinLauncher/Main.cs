@@ -11,8 +11,11 @@ namespace MuffinLauncher
         [STAThread]
         static void Main(string[] args)
         {
-            var demoWindow = new MainWindow();
-            demoWindow.Run(60.0);
+            using (Toolkit.Init())
+            {
+                var demoWindow = new MainWindow();
+                demoWindow.Run(60.0);
+            }
         }
     }
 
