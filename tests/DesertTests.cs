@@ -14,16 +14,16 @@ namespace DesertDemo.Tests
         [Fact]
         public void TheTerrainIsTheHigherOfDunesAndMountainsInTheCroppedMap()
         {
-            Make("desert.map_part_crop = 8", "desert.map_scale = 80 80", "desert.mountains_max_height = 20");
+            Make("desert.map_part_crop = 8", "desert.map_part_size = 4", "desert.map_scale = 80 80", "desert.mountains_max_height = 20");
             Image("dunes.png", 16, 16, (x, y) => Color.FromArgb(128, 128, 128));
             Image("mountains.png", 16, 16, (x, y) => Color.FromArgb(x * 16, x * 16, x * 16));
             Func<int, float> height = x => Math.Max(128 / 255.0f * 8, x * 16 / 255.0f * 20);
             WithDemo(demo =>
             {
                 var desert = Field<DesertScene>(demo, "terrainScene");
-                // Cells are 10 wide from x -40: these are over columns 0 and 6.
-                Assert.Equal(height(0), desert.GetTerrainHeight(new Vector3(-35, 0, 25)), 3);
-                Assert.Equal((height(6) + height(7)) / 2, desert.GetTerrainHeight(new Vector3(25, 0, 25)), 3);
+                // Parts 80 wide from x -80, cells 20: these are over columns 0 and 6.
+                Assert.Equal(height(0), desert.GetTerrainHeight(new Vector3(-75, 0, 5)), 3);
+                Assert.Equal((height(6) + height(7)) / 2, desert.GetTerrainHeight(new Vector3(45, 0, 25)), 3);
                 Assert.Equal(50.0f, desert.GetTerrainHeight(new Vector3(0, 50, -10)));
             });
         }

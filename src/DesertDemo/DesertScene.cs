@@ -36,6 +36,7 @@ namespace DesertDemo
             if (counter == updateFrequenzy)
             {
                 samples.Add(height);
+                counter = 0;
             }
 
             if (samples.Count == updateFrequenzy)
@@ -48,7 +49,7 @@ namespace DesertDemo
 
                 avr /= updateFrequenzy;
 
-                if(avr + changeTrigger > targetValue || avr - changeTrigger < targetValue)
+                if(avr - changeTrigger > targetValue || avr + changeTrigger < targetValue)
                 {
                     targetValue = avr;
                 }
@@ -168,9 +169,6 @@ namespace DesertDemo
             var duneMap = TerrainGenerator.CreateFromFile(duneHeightFile, terrainDataCrop);
             var mapnMap = TerrainGenerator.CreateFromFile(mountainsHeightFile, terrainDataCrop);
 
-            terrainDataWidth = duneMap.width;
-            terrainDataDepth = duneMap.height;
-
             float maxDuneHeight = tm.GetFloat("desert.dunes_max_height");
             float maxMtnHeight = tm.GetFloat("desert.mountains_max_height");
 
@@ -226,6 +224,8 @@ namespace DesertDemo
                 mesh.GenerateBufferHandles();
                 lodMeshes.Add(mesh);
                 terrainData = mesh;
+                terrainDataWidth = map.width;
+                terrainDataDepth = map.height;
 
                 if (lodLevels > 0)
                 {
@@ -354,7 +354,7 @@ namespace DesertDemo
         int counter = 0;
         public float GetTerrainHeight(Vector3 position)
         {
-            bool print = counter > 60;
+            bool print = counter++ > 60;
             if (print) {
                 Logger.LogInfo("GetTerrainHeight of " + Logger.PrintVec3(position));
             }
@@ -362,6 +362,11 @@ namespace DesertDemo
             float height = position.Y;
             var xNormal = new Vector3(1.0f, 0.0f, 0.0f);
             var zNormal = new Vector3(0.0f, 0.0f, 1.0f);
+
+            // The part under the position: the last whose corner is before it.
+            DrawableMesh part = terrain.meshes.LastOrDefault(p => p.Transform.Translation.X < position.X && p.Transform.Translation.Z < position.Z) ?? terrain.meshes[0];
+            terrainPosition = part.Transform.Translation.Xyz;
+            terrainData = part.Lods[0];
 
             var cornerToPos = position - terrainPosition;
             var cornerToWidth = terrainPosition + xNormal * terrainSize.X - terrainPosition;
@@ -385,7 +390,7 @@ namespace DesertDemo
 
                 int startIndex = moduloX + moduloZ * terrainDataWidth;
                 int terrainDataPositions = terrainData.positions.Count;
-                if (startIndex > 0 && startIndex < terrainDataPositions) {
+                if (startIndex >= 0 && startIndex < terrainDataPositions) {
                     var startPos = terrainData.positions[startIndex];
                     int indexSecond = startIndex + 1;
                     int indexThird = startIndex + terrainDataWidth;
