@@ -167,7 +167,7 @@ namespace DesertDemo
             string mountainsHeightFile = tm.GetString("desert.mountains_heightmap");
             int terrainDataCrop = tm.GetInt("desert.map_part_crop");
             var duneMap = TerrainGenerator.CreateFromFile(duneHeightFile, terrainDataCrop);
-            var mapnMap = TerrainGenerator.CreateFromFile(mountainsHeightFile, terrainDataCrop);
+            var mountainMap = TerrainGenerator.CreateFromFile(mountainsHeightFile, terrainDataCrop);
 
             float maxDuneHeight = tm.GetFloat("desert.dunes_max_height");
             float maxMtnHeight = tm.GetFloat("desert.mountains_max_height");
@@ -177,7 +177,7 @@ namespace DesertDemo
                 for (int x = 0; x < duneMap.width; x++)
                 {
                     float dunes = duneMap.values[x, y] * maxDuneHeight;
-                    float mtns = mapnMap.values[x, y] * maxMtnHeight;
+                    float mtns = mountainMap.values[x, y] * maxMtnHeight;
 
                     duneMap.values[x, y] = Math.Max(dunes, mtns);
                 }
@@ -385,10 +385,10 @@ namespace DesertDemo
                 float indexX = cornerDotWidth * terrainDataWidth;
                 float indexZ = cornerDotDepth * terrainDataDepth;
 
-                int moduloX = (int)Math.Floor(indexX);
-                int moduloZ = (int)Math.Floor(indexZ);
+                int cellX = (int)Math.Floor(indexX);
+                int cellZ = (int)Math.Floor(indexZ);
 
-                int startIndex = moduloX + moduloZ * terrainDataWidth;
+                int startIndex = cellX + cellZ * terrainDataWidth;
                 int terrainDataPositions = terrainData.positions.Count;
                 if (startIndex >= 0 && startIndex < terrainDataPositions) {
                     var startPos = terrainData.positions[startIndex];

@@ -32,20 +32,20 @@ namespace DesertDemo
             greets.Transform.Scale = tm.GetVec3("duct.greet_scale");
             greets.Transform.SetRotationDegrees(tm.GetFloat("duct.greet_rotation"));
 
-            int signAmount = tm.GetInt("duct.pieces_amount");
+            int pieceAmount = tm.GetInt("duct.pieces_amount");
             float ductSpacing = tm.GetFloat("duct.pieces_spacing");
             Vector3 ductStartPos = tm.GetVec3("duct.pieces_start_pos");
             Vector3 ductDirection = tm.GetVec3("duct.pieces_direction").Normalized();
             roadWidth = tm.GetFloat("duct.road_width");
 
-            ducts = new List<Vector3>(signAmount);
-            for (int i = 0; i < signAmount; i++)
+            ducts = new List<Vector3>(pieceAmount);
+            for (int i = 0; i < pieceAmount; i++)
             {
                 ducts.Add(ductStartPos + ductDirection * ductSpacing * i);
             }
 
             ductStartPos += new Vector3(1, 0, 0) * roadWidth;
-            for (int i = 0; i < signAmount; i++)
+            for (int i = 0; i < pieceAmount; i++)
             {
                 ducts.Add(ductStartPos + ductDirection * ductSpacing * i);
             }
