@@ -269,16 +269,14 @@ namespace DesertDemo
             ShaderProgram guiShader = ass.GetShaderProgram("gui");
             float screenAspectRatio = Renderer.GetSingleton().GetAspectRatio();
             
-            blackFade = ass.CreateMesh("fade", MeshDataGenerator.CreateQuadMesh(false, true), blackMaterial.materialName, guiShader, new Vector3(0.0f, 0.0f, 0));
+            blackFade = ass.CreateMesh("fade", MeshDataGenerator.CreateQuadMesh(false, true), blackMaterial.materialName, guiShader, Vector3.Zero);
             blackFade.Transform.Scale = new Vector3(2.0f * screenAspectRatio, 2.0f, 1.0f);
 
             Logger.LogInfo("Loading group name");
             groupName = ass.CreateMesh("group_name", MeshDataGenerator.CreateQuadMesh(false, true), "group", guiShader, tm.GetVec3("desert.group_name_pos"));
-            Vector3 nameScale = tm.GetVec3("desert.group_name_scale");
-            groupName.Transform.Scale = nameScale;
+            groupName.Transform.Scale = tm.GetVec3("desert.group_name_scale");
 
             bool spawnOnceParticles = true;
-            Vector2 resolution = settings.Resolution;
             
             Logger.LogInfo("Loading group particles");
             MeshData groupParticlesMesh = MeshDataGenerator.CreatePointMeshFromFile(tm.GetString("desert.group_image"), tm.GetString("desert.group_alpha_image"));
@@ -301,8 +299,7 @@ namespace DesertDemo
 
             Logger.LogInfo("Loading demo name");
             demoName = ass.CreateMesh("demo_name", MeshDataGenerator.CreateQuadMesh(false, true), "title", guiShader, tm.GetVec3("desert.demo_name_pos"));
-            Vector3 demoScale = tm.GetVec3("desert.demo_name_scale");
-            demoName.Transform.Scale = demoScale;
+            demoName.Transform.Scale = tm.GetVec3("desert.demo_name_scale");
 
             MeshData demoParticlesMesh = MeshDataGenerator.CreatePointMeshFromFile(tm.GetString("desert.demo_image"), tm.GetString("desert.demo_alpha_image"));
             demoNameEmitter = new ParticleEmitter(
@@ -329,7 +326,7 @@ namespace DesertDemo
             lightIntensity = syncer.GetTrack("intensity");
 
             Logger.LogInfo("Loading sky sphere");
-            skySphere = ass.CreateMesh("skysphere", MeshDataGenerator.CreateSkySphere(tm.GetInt("desert.sky_sphere_sections")), tm.GetString("desert.sky_sphere_material"), ass.GetShaderProgram("skysphere"), new Vector3(0.0f, 0.0f, 0.0f));
+            skySphere = ass.CreateMesh("skysphere", MeshDataGenerator.CreateSkySphere(tm.GetInt("desert.sky_sphere_sections")), tm.GetString("desert.sky_sphere_material"), ass.GetShaderProgram("skysphere"), Vector3.Zero);
             skySphere.Transform.Scale = tm.GetVec3("desert.sky_sphere_scale");
             sunLightBaseRotation = tm.GetVec3("desert.sky_sphere_rotation_axis");
             skySphere.Transform.SetRotationAxis(sunLightBaseRotation);
@@ -344,7 +341,7 @@ namespace DesertDemo
             skyTextureLocation = skySphere.ShaderProgram.GetCustomUniformLocation("ucTexture");
             skyRotation = syncer.GetTrack("Sky_Rot");
 
-            starSphereMesh = ass.CreateMesh("stars", MeshDataGenerator.CreateStarSphere(200.0f, 900), "default", ass.GetShaderProgram("texturemesh"), new Vector3(0.0f, 0.0f, 0.0f));
+            starSphereMesh = ass.CreateMesh("stars", MeshDataGenerator.CreateStarSphere(200.0f, 900), "default", ass.GetShaderProgram("texturemesh"), Vector3.Zero);
 
             Logger.LogInfo("Desert scene loaded");
 
@@ -360,8 +357,6 @@ namespace DesertDemo
             }
             
             float height = position.Y;
-            var xNormal = new Vector3(1.0f, 0.0f, 0.0f);
-            var zNormal = new Vector3(0.0f, 0.0f, 1.0f);
 
             // The part under the position: the last whose corner is before it.
             DrawableMesh part = terrain.meshes.LastOrDefault(p => p.Transform.Translation.X < position.X && p.Transform.Translation.Z < position.Z) ?? terrain.meshes[0];
@@ -369,8 +364,8 @@ namespace DesertDemo
             terrainData = part.Lods[0];
 
             var cornerToPos = position - terrainPosition;
-            var cornerToWidth = terrainPosition + xNormal * terrainSize.X - terrainPosition;
-            var cornerToDepth = terrainPosition + zNormal * terrainSize.Y - terrainPosition;
+            var cornerToWidth = terrainPosition + Vector3.UnitX * terrainSize.X - terrainPosition;
+            var cornerToDepth = terrainPosition + Vector3.UnitZ * terrainSize.Y - terrainPosition;
 
             float cornerDotWidth = cornerToPos.X / cornerToWidth.X;
             float cornerDotDepth = cornerToPos.Z / cornerToDepth.Z;
@@ -428,9 +423,9 @@ namespace DesertDemo
             textAlpha = sync.GetTrackValue(textAlphaTrack);
             
             float rotVal = sync.GetTrackValue(skyRotation);
-            float rot = rotVal * (float)Math.PI * 2.0f;
+            float rot = rotVal * MathHelper.TwoPi;
             skySphere.Transform.SetRotation(rot);
-            sunLight.Direction = new Vector3(new Vector4(0.0f, 1.0f, 0.0f, 0.0f) * skySphere.Transform.rotationTransformMatrix);
+            sunLight.Direction = new Vector3(Vector4.UnitY * skySphere.Transform.rotationTransformMatrix);
 
             skySphereTexYMax = sync.GetTrackValue(skySphereTexYMaxTrack);
             skySphereTextureChoice = sync.GetTrackValue(skySphereTextureTrack);

@@ -20,9 +20,8 @@ namespace DesertDemo
         {
             Logger.LogInfo("Loading duct scene");
 
-            Vector3 origin = new Vector3(0.0f, 0.0f, 0.0f);
             Vector3 ductDims = tm.GetVec3("duct.piece_dimensions");
-            aquaduct = ass.CreateMesh("duct", MeshDataGenerator.CreateCubeMesh(ductDims), tm.GetString("duct.material"), ass.GetShaderProgram("texturedobjmesh"), origin);
+            aquaduct = ass.CreateMesh("duct", MeshDataGenerator.CreateCubeMesh(ductDims), tm.GetString("duct.material"), ass.GetShaderProgram("texturedobjmesh"), Vector3.Zero);
             aquaduct.Transform.Scale = new Vector3(tm.GetFloat("duct.pieces_scale"));
 
             gate = ass.GetMesh("gate", "gate_broken.obj", "gate_broken", ass.GetShaderProgram("texturedobjmesh"), tm.GetVec3("duct.gate_position"));
@@ -44,7 +43,7 @@ namespace DesertDemo
                 ducts.Add(ductStartPos + ductDirection * ductSpacing * i);
             }
 
-            ductStartPos += new Vector3(1, 0, 0) * roadWidth;
+            ductStartPos += Vector3.UnitX * roadWidth;
             for (int i = 0; i < pieceAmount; i++)
             {
                 ducts.Add(ductStartPos + ductDirection * ductSpacing * i);
