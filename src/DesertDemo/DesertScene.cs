@@ -223,7 +223,6 @@ namespace DesertDemo
                 TerrainGenerator.CreateHeightScaleTexCoords(ref mesh, maxMtnHeight);
                 mesh.GenerateBufferHandles();
                 lodMeshes.Add(mesh);
-                terrainData = mesh;
                 terrainDataWidth = map.width;
                 terrainDataDepth = map.height;
 
@@ -249,7 +248,6 @@ namespace DesertDemo
                 }
 
                 Vector3 position = new Vector3(x_iter * terrainScale.X + terrainStartX, 0, y_iter * terrainScale.Y + terrainStartY);
-                terrainPosition = position;
 
                 DrawableMesh drawMesh = ass.CreateMesh("terrain_part", lodMeshes, terrainMaterial, terrainShader, position);
                 terrain.AddMesh(drawMesh);
